@@ -102,7 +102,7 @@ namespace pages.Kulso.PTRExport
                 prepareRow(row);
             }
             if(sheet.GetRow(row - 1).GetCell(col) == null) {
-                sheet.GetRow(row - 1).CreateCell(col, CellType.STRING);
+                sheet.GetRow(row - 1).CreateCell(col, CellType.String);
             }
             sheet.GetRow(row - 1).GetCell(col).SetCellValue(val);
         }
@@ -151,7 +151,7 @@ namespace pages.Kulso.PTRExport
             }
             if (sheet.GetRow(row - 1).GetCell(col) == null)
             {
-                sheet.GetRow(row - 1).CreateCell(col, CellType.NUMERIC);
+                sheet.GetRow(row - 1).CreateCell(col, CellType.Numeric);
             }
             sheet.GetRow(row - 1).GetCell(col).SetCellValue(val);
         }
@@ -163,7 +163,7 @@ namespace pages.Kulso.PTRExport
             }
             if (sheet.GetRow(row - 1).GetCell(col) == null)
             {
-                sheet.GetRow(row - 1).CreateCell(col, CellType.NUMERIC);
+                sheet.GetRow(row - 1).CreateCell(col, CellType.Numeric);
             }
             sheet.GetRow(row - 1).GetCell(col).SetCellValue(val);
         }
@@ -174,7 +174,7 @@ namespace pages.Kulso.PTRExport
         /// </summary>
         public void PasteNumber(int row, int col, decimal val)
         {
-            sheet.GetRow(row - 1).CreateCell(col, CellType.NUMERIC);
+            sheet.GetRow(row - 1).CreateCell(col, CellType.Numeric);
             sheet.GetRow(row - 1).GetCell(col).SetCellValue((double)val);
         }
 
@@ -186,7 +186,7 @@ namespace pages.Kulso.PTRExport
         {
             // The row must already exist, since GetRow returns null for a row that was never
             // created.
-            sheet.GetRow(row - 1).CreateCell(col, CellType.FORMULA);
+            sheet.GetRow(row - 1).CreateCell(col, CellType.Formula);
             ICell cell = sheet.GetRow(row - 1).GetCell(col);
             cell.SetCellFormula(formulastr);
         }
