@@ -123,5 +123,27 @@ namespace PTRExport.Tests
             Assert.True(epplus.IsError);
             Assert.Equal(epplus.GetErrorMessage, ex.Message);
         }
+
+        [Theory]
+        [InlineData(".xlsx")]
+        [InlineData(".xls")]
+        public void OpenWorkSheetByNameSwitchesOnlyToAKnownName(string ext)
+        {
+            string dest = TempFile(ext);
+            IExcelTechnology xls = BackEnd(ext);
+            xls.open(MakeTemplate(ext, 3));
+            xls.openWorkSheetByIndex(0);
+            xls.openWorkSheetByName("Munka2");
+            xls.PasteText(1, 0, "elso");
+            xls.openWorkSheetByName("nincs");
+            xls.PasteText(2, 0, "masodik");
+            xls.close(dest);
+
+            IWorkbook wb = Load(dest);
+            Assert.Null(wb.GetSheetAt(0).GetRow(0));
+            Assert.Null(wb.GetSheetAt(0).GetRow(1));
+            Assert.Equal("elso", wb.GetSheetAt(1).GetRow(0).GetCell(0).StringCellValue);
+            Assert.Equal("masodik", wb.GetSheetAt(1).GetRow(1).GetCell(0).StringCellValue);
+        }
     }
 }

@@ -77,6 +77,14 @@ namespace pages.Kulso.PTRExport
 
         public void openWorkSheetByName(string wsname)
         {
+            for (int i = 0; i < this.Workbook.NumberOfSheets; i++)
+            {
+                if (this.Workbook.GetSheetName(i).Equals(wsname))
+                {
+                    this.openWorkSheetByIndex(i);
+                    break;
+                }
+            }
         }
 
         public void openWorkSheetByIndex(int idx)
