@@ -145,5 +145,22 @@ namespace PTRExport.Tests
             Assert.Equal("elso", wb.GetSheetAt(1).GetRow(0).GetCell(0).StringCellValue);
             Assert.Equal("masodik", wb.GetSheetAt(1).GetRow(1).GetCell(0).StringCellValue);
         }
+
+        [Fact]
+        public void XlsDateStyleKeysKeepSheetAndColumnApart()
+        {
+            string dest = TempFile(".xls");
+            NPOIBase xls = new NPOIBase();
+            xls.open(MakeTemplate(".xls", 12));
+            xls.openWorkSheetByIndex(1);
+            xls.PasteDate(1, 12, new DateTime(2024, 2, 29));
+            xls.openWorkSheetByIndex(11);
+            xls.PasteDate(1, 2, new DateTime(2024, 2, 29));
+            xls.close(dest);
+
+            IWorkbook wb = Load(dest);
+            Assert.True(DateUtil.IsCellDateFormatted(wb.GetSheetAt(1).GetRow(0).GetCell(12)));
+            Assert.True(DateUtil.IsCellDateFormatted(wb.GetSheetAt(11).GetRow(0).GetCell(2)));
+        }
     }
 }

@@ -123,11 +123,10 @@ namespace pages.Kulso.PTRExport
             }
 
             // Each sheet and column pair gets a date style only once, so repeated dates do not
-            // create a new cell style every time. The key is a plain concatenation, so sheet 1
-            // with column 12 and sheet 11 with column 2 both give "112" and share one entry.
-            if (!this.DateCells.Contains(AktSheet + col.ToString()))
+            // create a new cell style every time.
+            if (!this.DateCells.Contains(AktSheet + "_" + col.ToString()))
             {
-                this.DateCells.Add(AktSheet + col.ToString());
+                this.DateCells.Add(AktSheet + "_" + col.ToString());
                 ICellStyle style = this.Workbook.CreateCellStyle();
                 // set the date format
                 style.DataFormat = HSSFDataFormat.GetBuiltinFormat("m/d/yy");
