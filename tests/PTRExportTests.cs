@@ -57,6 +57,7 @@ namespace PTRExport.Tests
             xls.PasteText(1, IExcelTechnologyConsts.getIndex("B"), "alma");
             xls.PasteNumber(2, IExcelTechnologyConsts.getIndex("B"), 12.5);
             xls.PasteFormula(2, IExcelTechnologyConsts.getIndex("C"), "B2*2");
+            xls.PasteFormula(4, IExcelTechnologyConsts.getIndex("A"), "B2+1");
             xls.openWorkSheetByIndex(2 - 1);
             xls.PasteDate(3, IExcelTechnologyConsts.getIndex("AA"), new DateTime(2024, 2, 29));
             xls.openWorkSheetByIndex(0);
@@ -68,6 +69,7 @@ namespace PTRExport.Tests
             Assert.Equal("alma", first.GetRow(0).GetCell(1).StringCellValue);
             Assert.Equal(12.5, first.GetRow(1).GetCell(1).NumericCellValue);
             Assert.Equal("B2*2", first.GetRow(1).GetCell(2).CellFormula);
+            Assert.Equal("B2+1", first.GetRow(3).GetCell(0).CellFormula);
             ICell date = wb.GetSheetAt(1).GetRow(2).GetCell(26);
             Assert.True(DateUtil.IsCellDateFormatted(date));
             Assert.Equal(new DateTime(2024, 2, 29), date.DateCellValue);

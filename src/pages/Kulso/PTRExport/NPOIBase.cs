@@ -56,8 +56,8 @@ namespace pages.Kulso.PTRExport
                 throw new System.Exception(ErrorMessageP);
             }
 
-            // The template stream is opened read-only and stays open; the result is written to a
-            // separate file in close.
+            // The template stream is opened read-only and stays open until close, which writes the
+            // result to a separate file.
             this.fs = new FileStream(FromFile, FileMode.Open, FileAccess.Read);
             this.Workbook = new HSSFWorkbook(fs, true);
         }
@@ -73,6 +73,7 @@ namespace pages.Kulso.PTRExport
             FileStream file = new FileStream(ToFile, FileMode.Create);
             Workbook.Write(file);
             file.Close();
+            fs.Close();
         }
 
         public void openWorkSheetByName(string wsname)
@@ -176,11 +177,14 @@ namespace pages.Kulso.PTRExport
         }
 
         /// <summary>
-        /// This overload, like PasteFormula, expects the row to exist already and replaces any cell
-        /// that is already there.
+        /// This overload, like PasteFormula, replaces any cell that is already there.
         /// </summary>
         public void PasteNumber(int row, int col, decimal val)
         {
+            if (sheet.GetRow(row - 1) == null)
+            {
+                prepareRow(row);
+            }
             sheet.GetRow(row - 1).CreateCell(col, CellType.Numeric);
             sheet.GetRow(row - 1).GetCell(col).SetCellValue((double)val);
         }
@@ -191,8 +195,10 @@ namespace pages.Kulso.PTRExport
 
         public void PasteFormula(int row, int col, string formulastr)
         {
-            // The row must already exist, since GetRow returns null for a row that was never
-            // created.
+            if (sheet.GetRow(row - 1) == null)
+            {
+                prepareRow(row);
+            }
             sheet.GetRow(row - 1).CreateCell(col, CellType.Formula);
             ICell cell = sheet.GetRow(row - 1).GetCell(col);
             cell.SetCellFormula(formulastr);
