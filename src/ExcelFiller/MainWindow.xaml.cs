@@ -49,46 +49,46 @@ namespace ExcelFiller
                 Xls.open(App.getTemplFile());
 
                 string[] aktline = null;
-                int aktsheet = -1; int row = 0; int col = 0;
+                int aktsheet = -1; int sheet = 0; int row = 0;
                 string colname = string.Empty;
                 string cellval = string.Empty;
-                string celltypeerr = string.Empty;
+                string celltype = string.Empty;
 
                 foreach (string line in XlsData)
                 {
                     aktline = line.Split('$');
-                    row = int.Parse(aktline[0]);
-                    col = int.Parse(aktline[1]);
+                    sheet = int.Parse(aktline[0]);
+                    row = int.Parse(aktline[1]);
                     colname = aktline[2];
-                    celltypeerr = aktline[3];
+                    celltype = aktline[3];
                     cellval = aktline[4];
 
                     // A sheet is only switched when the first field changes, so lines for one
                     // sheet should sit together; a sheet repeated later is reopened each time it
                     // comes back.
-                    if (aktsheet != row)
+                    if (aktsheet != sheet)
                     {
                         // Sheet numbers in the file start at 1, while openWorkSheetByIndex takes a
                         // zero-based index.
-                        Xls.openWorkSheetByIndex(row - 1);
-                        aktsheet = row;
+                        Xls.openWorkSheetByIndex(sheet - 1);
+                        aktsheet = sheet;
                     }
 
                     // A type code other than S, N, D or F is skipped without an error.
-                    if(celltypeerr.Equals("S")) {
-                        Xls.PasteText(col, pages.Kulso.PTRExport.IExcelTechnologyConsts.getIndex(colname), cellval);
-                    } else if(celltypeerr.Equals("N")) {
+                    if(celltype.Equals("S")) {
+                        Xls.PasteText(row, pages.Kulso.PTRExport.IExcelTechnologyConsts.getIndex(colname), cellval);
+                    } else if(celltype.Equals("N")) {
                         // Under the hu-HU culture set in the constructor, the decimal separator is
                         // a comma, so "12.5" becomes "12,5" before parsing.
-                        Xls.PasteNumber(col, pages.Kulso.PTRExport.IExcelTechnologyConsts.getIndex(colname), Double.Parse(cellval.Replace('.', ',')));
+                        Xls.PasteNumber(row, pages.Kulso.PTRExport.IExcelTechnologyConsts.getIndex(colname), Double.Parse(cellval.Replace('.', ',')));
                     }
-                    else if (celltypeerr.Equals("D"))
+                    else if (celltype.Equals("D"))
                     {
-                        Xls.PasteDate(col, pages.Kulso.PTRExport.IExcelTechnologyConsts.getIndex(colname), DateTime.Parse(cellval));
+                        Xls.PasteDate(row, pages.Kulso.PTRExport.IExcelTechnologyConsts.getIndex(colname), DateTime.Parse(cellval));
                     }
-                    else if (celltypeerr.Equals("F"))
+                    else if (celltype.Equals("F"))
                     {
-                        Xls.PasteFormula(col, pages.Kulso.PTRExport.IExcelTechnologyConsts.getIndex(colname), cellval);
+                        Xls.PasteFormula(row, pages.Kulso.PTRExport.IExcelTechnologyConsts.getIndex(colname), cellval);
                     }
                 }
 
